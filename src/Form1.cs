@@ -324,13 +324,13 @@ namespace SocketBTInstaller
 			
 			// The installer copies itself into the backup folder unless it is already running from
 			// there, because a running exe cannot be deleted or overwritten.
-			if(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase.ToLower() != ("\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe").ToLower())
+			if(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace('/', '\\').ToLower() != ("\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe").ToLower())
 			{
 				lblStatus.Text = "Backup SocketBTInstaller file...";
 				UpdateProgBar();
 				Application.DoEvents();
 				DeleteFile("\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe");
-				File.Copy(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase,"\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe",true);
+				File.Copy(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace('/', '\\'),"\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe",true);
 			}
 			
 			lblStatus.Text = "Modifying F2C file...";
@@ -394,7 +394,7 @@ namespace SocketBTInstaller
 			
 			// The backup folder is removed only when it holds no subfolders and the installer is
 			// not running from it. Otherwise the folder and this exe are left behind.
-			if(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase.ToLower() != ("\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe").ToLower())
+			if(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace('/', '\\').ToLower() != ("\\SystemCF\\SocketBTInstaller\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe").ToLower())
 			{
 				if(Directory.Exists("\\SystemCF\\SocketBTInstaller"))
 				{
@@ -426,7 +426,7 @@ namespace SocketBTInstaller
 			{
 				Microsoft.Win32.RegistryKey RegKey;
 				RegKey = Microsoft.Win32.Registry.LocalMachine;
-				RegKey = RegKey.OpenSubKey(@"\SOFTWARE\Apps\Socket Bluetooth OBEX Software",true);
+				RegKey = RegKey.OpenSubKey(@"SOFTWARE\Apps\Socket Bluetooth OBEX Software",true);
 				// The throwOnMissing argument is true, so a missing value or key ends the whole
 				// block. The second key is then skipped whenever the first one fails.
 				RegKey.DeleteValue("Instl",true);
@@ -435,7 +435,7 @@ namespace SocketBTInstaller
 				RegKey.Close();
 					
 				RegKey = Microsoft.Win32.Registry.LocalMachine;
-				RegKey = RegKey.OpenSubKey(@"\SOFTWARE\Apps\Socket Bluetooth Software",true);
+				RegKey = RegKey.OpenSubKey(@"SOFTWARE\Apps\Socket Bluetooth Software",true);
 				RegKey.DeleteValue("Instl",true);
 				RegKey.DeleteValue("InstlDirCnt",true);
 				RegKey.DeleteValue("InstlDir",true);
@@ -553,7 +553,7 @@ namespace SocketBTInstaller
 				DirectoryInfo d=new DirectoryInfo(sDir);
 				// When this exe lives in sDir, every file but itself is deleted, so an uninstall
 				// started from the backup folder can still finish.
-				if(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase.ToLower() == (sDir + "\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe").ToLower())
+				if(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace('/', '\\').ToLower() == (sDir + "\\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe").ToLower())
 				bSelf = true;
 				foreach(FileInfo f in d.GetFiles())
 				{
