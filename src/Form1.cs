@@ -347,13 +347,11 @@ namespace SocketBTInstaller
 			lblStatus.Text = "Running cab files...";
 			UpdateProgBar();
 			Application.DoEvents();	
-			// run.bat is started detached, so the caller polls for any cmd.exe still running
-			// before moving on. Any other cmd.exe open on the device also holds this loop, and it
-			// never ends while one stays open.
-			f.OpenExternalProgram("cmd.exe","/c run.bat");
+			// run.bat is started detached, so the caller polls until the cmd.exe it started has
+			// ended before moving on.
+			System.Diagnostics.Process p = f.OpenExternalProgram("cmd.exe","/c run.bat");
 					
-			MyProcess p = new MyProcess();
-			while(p.FindProcess("cmd.exe")) Thread.Sleep(500);
+			while(!p.HasExited) Thread.Sleep(500);
 		}
 
 
@@ -427,19 +425,25 @@ namespace SocketBTInstaller
 				Microsoft.Win32.RegistryKey RegKey;
 				RegKey = Microsoft.Win32.Registry.LocalMachine;
 				RegKey = RegKey.OpenSubKey(@"SOFTWARE\Apps\Socket Bluetooth OBEX Software",true);
-				// The throwOnMissing argument is true, so a missing value or key ends the whole
-				// block. The second key is then skipped whenever the first one fails.
-				RegKey.DeleteValue("Instl",true);
-				RegKey.DeleteValue("InstlDirCnt",true);
-				RegKey.DeleteValue("InstlDir",true);
-				RegKey.Close();
+				// A missing key or value is passed over, so each key is cleaned and closed on its
+				// own, and the second key is not skipped when the first is absent.
+				if(RegKey != null)
+				{
+					RegKey.DeleteValue("Instl",false);
+					RegKey.DeleteValue("InstlDirCnt",false);
+					RegKey.DeleteValue("InstlDir",false);
+					RegKey.Close();
+				}
 					
 				RegKey = Microsoft.Win32.Registry.LocalMachine;
 				RegKey = RegKey.OpenSubKey(@"SOFTWARE\Apps\Socket Bluetooth Software",true);
-				RegKey.DeleteValue("Instl",true);
-				RegKey.DeleteValue("InstlDirCnt",true);
-				RegKey.DeleteValue("InstlDir",true);
-				RegKey.Close();
+				if(RegKey != null)
+				{
+					RegKey.DeleteValue("Instl",false);
+					RegKey.DeleteValue("InstlDirCnt",false);
+					RegKey.DeleteValue("InstlDir",false);
+					RegKey.Close();
+				}
 			}
 			catch
 			{

@@ -9,11 +9,12 @@ namespace SocketBTInstaller
 	public class Functions
 	{
 		/// <summary>
-		/// Starts the program with its arguments and returns at once, without waiting for it.
+		/// Starts the program with its arguments and returns its process at once, without
+		/// waiting for it.
 		/// </summary>
-		public void OpenExternalProgram(string sFile, string sArgs)
+		public Process OpenExternalProgram(string sFile, string sArgs)
 		{
-			Process.Start(sFile, sArgs);
+			return Process.Start(sFile, sArgs);
 		}
 	}
 }

@@ -5,27 +5,10 @@ using System.Diagnostics;
 namespace SocketBTInstaller
 {
 	/// <summary>
-	/// Finds and ends the processes of a program, named by its file name ("BtDevWin.exe").
+	/// Ends the processes of a program, named by its file name ("BtDevWin.exe").
 	/// </summary>
 	public class MyProcess
 	{
-		public bool FindProcess(string sName)
-		{
-			sName = Path.GetFileNameWithoutExtension(sName);
-			foreach(Process p in Process.GetProcesses())
-			{
-				try
-				{
-					if(String.Compare(p.ProcessName, sName, true) == 0) return true;
-				}
-				catch(InvalidOperationException)
-				{
-					// The process ended while the list was read.
-				}
-			}
-			return false;
-		}
-
 		public void KillProcess(string sName)
 		{
 			sName = Path.GetFileNameWithoutExtension(sName);
