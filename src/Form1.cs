@@ -29,7 +29,7 @@ namespace SocketBTInstaller
 		/// <summary>
 		/// Tool files are installed to \Windows and backed up under \SystemCF\SocketBTInstaller.
 		/// </summary>
-		private string[] m_sF = {"BTFileBrowser.exe",
+		private string[] m_sToolFiles = {"BTFileBrowser.exe",
 								"obex_socket_bt.dll",
 								"QBeam_socket_bt.exe",
 								"ReceiveViaBluetooth.exe",
@@ -38,9 +38,9 @@ namespace SocketBTInstaller
 							   };
 
 		/// <summary>
-		/// Stack files follow the same backup and restore-on-boot handling as m_sF.
+		/// Stack files follow the same backup and restore-on-boot handling as m_sToolFiles.
 		/// </summary>
-		private string[] m_sF2 = {"BCSPStack.dll",
+		private string[] m_sStackFiles = {"BCSPStack.dll",
 								"BlueSocket.dll",
 								"BtDevMan.exe",
 								"BTDevManRes.dll",
@@ -67,7 +67,7 @@ namespace SocketBTInstaller
 		/// Embedded setup files unpacked to the root. run.bat installs the CABs, and the two .txt
 		/// files become .lnk shortcuts.
 		/// </summary>
-		private string[] m_sF3 = {"BTObex.CE420.ARMV4.7.0.27.5.CAB",
+		private string[] m_sSetupFiles = {"BTObex.CE420.ARMV4.7.0.27.5.CAB",
 								"BTStack.CE420.ARMV4.7.0.27.5.CAB",
 								"BTFileBrowser.txt",
 								"BtDevWin.txt",
@@ -278,7 +278,7 @@ namespace SocketBTInstaller
 
 			
 			if(!Directory.Exists("\\SystemCF\\SocketBTInstaller")) Directory.CreateDirectory("\\SystemCF\\SocketBTInstaller");
-			foreach(string s in m_sF)
+			foreach(string s in m_sToolFiles)
 			{
 				if(File.Exists("\\Windows\\" + s))
 				{
@@ -288,7 +288,7 @@ namespace SocketBTInstaller
 					File.Copy("\\Windows\\" + s, "\\SystemCF\\SocketBTInstaller\\" + s,true);
 				}
 			}
-			foreach(string s in m_sF2)
+			foreach(string s in m_sStackFiles)
 			{
 				if(File.Exists("\\Windows\\" + s))
 				{
@@ -298,10 +298,10 @@ namespace SocketBTInstaller
 					File.Copy("\\Windows\\" + s, "\\SystemCF\\SocketBTInstaller\\" + s,true);
 				}
 			}
-			foreach(string s in m_sF3)
+			foreach(string s in m_sSetupFiles)
 			{
-				// m_sF3 files are copied from the root, where GenerateAll unpacked them. This has
-				// to run before CleanupFiles("\\") removes them.
+				// The setup files are copied from the root, where GenerateAll unpacked them. This
+				// has to run before CleanupFiles("\\") removes them.
 				if(File.Exists("\\" + s))
 				{
 					lblStatus.Text = "Backup \\SystemCF\\SocketBTInstaller\\" + s;
@@ -454,7 +454,7 @@ namespace SocketBTInstaller
 		{
 			try
 			{
-				foreach(string s in m_sF)
+				foreach(string s in m_sToolFiles)
 				{
 					if(File.Exists("\\Windows\\" + s))
 					{
@@ -464,7 +464,7 @@ namespace SocketBTInstaller
 						DeleteFile("\\Windows\\" + s);
 					}
 				}
-				foreach(string s in m_sF2)
+				foreach(string s in m_sStackFiles)
 				{
 					if(File.Exists("\\Windows\\" + s))
 					{
@@ -506,7 +506,7 @@ namespace SocketBTInstaller
 
 			lblStatus.Text = "Regenerating files...";
 			Application.DoEvents();	
-			foreach(string s in m_sF3)
+			foreach(string s in m_sSetupFiles)
 			{
 				lblStatus.Text = "Regenerating files:" + s;
 				UpdateProgBar();
@@ -583,7 +583,7 @@ namespace SocketBTInstaller
 			try
 			{
                 FileInfo fi = null;
-				foreach(string s in m_sF)
+				foreach(string s in m_sToolFiles)
 				{
 					if(File.Exists(sPath + s))
 					{
@@ -592,7 +592,7 @@ namespace SocketBTInstaller
 						File.Delete(sPath + s);
 					}
 				}
-					foreach(string s in m_sF2)
+					foreach(string s in m_sStackFiles)
 				{
 					if(File.Exists(sPath + s))
 					{
@@ -602,7 +602,7 @@ namespace SocketBTInstaller
 					}
 				}
 
-					foreach(string s in m_sF3)
+					foreach(string s in m_sSetupFiles)
 				{
 					if(File.Exists(sPath + s))
 					{
@@ -688,14 +688,14 @@ namespace SocketBTInstaller
 			// A blank line goes first so the new commands begin on a line of their own, even when
 			// the file does not end with a newline.
 			AppendF2C("  ");
-			foreach(string s in m_sF)
+			foreach(string s in m_sToolFiles)
 			{
-				// m_sF and m_sF2 have no .txt names, so these checks never skip an entry. The
-				// shortcuts are copied as the .lnk files made in InstallAll.
+				// m_sToolFiles and m_sStackFiles have no .txt names, so these checks never skip an
+				// entry. The shortcuts are copied as the .lnk files made in InstallAll.
 				if(s!="BTFileBrowser.txt")
 					AppendF2C("COPY \"\\SystemCF\\SocketBTInstaller\\" + s + "\" \"\\Windows\\" + s + "\"");
 			}
-			foreach(string s in m_sF2)
+			foreach(string s in m_sStackFiles)
 			{
 				if(s!="BtDevWin.txt")
 					AppendF2C("COPY \"\\SystemCF\\SocketBTInstaller\\" + s + "\" \"\\Windows\\" + s + "\"");
@@ -748,7 +748,7 @@ namespace SocketBTInstaller
 		private void RemoveF2CSyncCommand()
 		{
 			bool bBackup = false;
-			foreach(string s in m_sF)
+			foreach(string s in m_sToolFiles)
 			{
 				if(s != "BTFileBrowser.txt")
 				{
@@ -767,7 +767,7 @@ namespace SocketBTInstaller
 					}
 				}
 			}
-			foreach(string s in m_sF2)
+			foreach(string s in m_sStackFiles)
 			{
 				if(s!="BtDevWin.txt")
 					RemoveF2Command("COPY \"\\SystemCF\\SocketBTInstaller\\" + s + "\" \"\\Windows\\" + s + "\"",false);

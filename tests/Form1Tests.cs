@@ -23,7 +23,8 @@ namespace SocketBTInstaller.Tests
 		private static readonly string[] KEYS = {"SOFTWARE\\Apps\\Socket Bluetooth OBEX Software", "SOFTWARE\\Apps\\Socket Bluetooth Software"};
 
 		/// <summary>
-		/// What the CAB installer would have put into \Windows: some of m_sF and of m_sF2.
+		/// What the CAB installer would have put into \Windows: some of m_sToolFiles and of
+		/// m_sStackFiles.
 		/// </summary>
 		private static readonly string[] CABFILES = {"BTFileBrowser.exe", "SendViaBluetooth.dll", "BtDevWin.exe", "WendyStack.dll"};
 
@@ -61,7 +62,7 @@ namespace SocketBTInstaller.Tests
 		/// </summary>
 		private string[] Unpacked()
 		{
-			return ((string[])Field("m_sF3")).Concat(new string[] {"JETTDLLEX.dll"}).ToArray();
+			return ((string[])Field("m_sSetupFiles")).Concat(new string[] {"JETTDLLEX.dll"}).ToArray();
 		}
 
 		/// <summary>
@@ -70,7 +71,7 @@ namespace SocketBTInstaller.Tests
 		private string[] CopyLines()
 		{
 			List<string> lines = new List<string>();
-			foreach(string s in ((string[])Field("m_sF")).Concat((string[])Field("m_sF2")))
+			foreach(string s in ((string[])Field("m_sToolFiles")).Concat((string[])Field("m_sStackFiles")))
 				lines.Add("COPY \"\\SystemCF\\SocketBTInstaller\\" + s + "\" \"\\Windows\\" + s + "\"");
 			lines.Add("COPY \"\\SystemCF\\SocketBTInstaller\\Bluetooth File Browser.lnk\" \"\\Windows\\Desktop\\Bluetooth File Browser.lnk\"");
 			lines.Add("COPY \"\\SystemCF\\SocketBTInstaller\\Bluetooth Devices.lnk\" \"\\Windows\\Desktop\\Bluetooth Devices.lnk\"");
@@ -137,7 +138,7 @@ namespace SocketBTInstaller.Tests
 			InstallBehindCheck();
 
 			Assert.True(btDevWin.WaitForExit(5000));
-			foreach(string s in CABFILES.Concat((string[])Field("m_sF3")).Where(s => !s.EndsWith(".txt")))
+			foreach(string s in CABFILES.Concat((string[])Field("m_sSetupFiles")).Where(s => !s.EndsWith(".txt")))
 				Assert.True(File.Exists(BACKUP + s), s);
 			Assert.True(File.Exists(BACKUP + "Bluetooth File Browser.lnk"));
 			Assert.True(File.Exists(BACKUP + "Bluetooth Devices.lnk"));
@@ -173,7 +174,7 @@ namespace SocketBTInstaller.Tests
 			Assert.False(File.Exists("\\Windows\\Desktop\\Bluetooth Devices.lnk"));
 			Assert.True(File.Exists("\\Windows\\Desktop\\Other.lnk"));
 			Assert.False(Directory.Exists(BACKUP));
-			foreach(string s in ((string[])Field("m_sF")).Concat((string[])Field("m_sF2")))
+			foreach(string s in ((string[])Field("m_sToolFiles")).Concat((string[])Field("m_sStackFiles")))
 				Assert.False(File.Exists("\\Windows\\" + s), s);
 			foreach(string sKey in KEYS)
 			{
