@@ -525,7 +525,7 @@ namespace SocketBTInstaller
 				System.Reflection.Assembly oAssem = System.Reflection.Assembly.GetExecutingAssembly();
 			
 				Stream oStream;
-				// iType 3 reads resources from the Resources root. All shown callers pass 3.
+				// iType 3 reads resources from the Resources root. All callers pass 3.
 				if(iType == 1) oStream = oAssem.GetManifestResourceStream("SocketBTInstaller.Resources.BTObex." + sFile);
 				else if(iType == 2) oStream = oAssem.GetManifestResourceStream("SocketBTInstaller.Resources.BTStack." + sFile);
 				else oStream = oAssem.GetManifestResourceStream("SocketBTInstaller.Resources." + sFile);
