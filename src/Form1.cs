@@ -777,7 +777,7 @@ namespace SocketBTInstaller
 			RemoveF2Command("COPY \"\\SystemCF\\SocketBTInstaller\\Bluetooth Devices.lnk\" \"\\Windows\\Desktop\\Bluetooth Devices.lnk\"",false);
 		}
 
-		private void RemoveF2Command(string NewCmd, bool bBackup)
+		private void RemoveF2Command(string Cmd, bool bBackup)
 		{
 			string file = @"\SystemCF\filecopy.f2c";
 			string newfile = @"\SystemCF\filecopy_new.f2c";
@@ -799,7 +799,7 @@ namespace SocketBTInstaller
 					// Matching trims and ignores case, like AppendF2C, so each command removes the
 					// line written by the matching append. Every matching line is dropped,
 					// duplicates included.
-					if(line.Trim().ToLower()==NewCmd.Trim().ToLower())
+					if(line.Trim().ToLower()==Cmd.Trim().ToLower())
 					{
 						found=true;
 					}
